@@ -1,0 +1,78 @@
+using UnityEngine;
+
+/// <summary>
+/// Mask that flips the gravity scale of every other Mask rigidbody when collected and flips it back
+/// when dropped.
+/// </summary>
+public class GravityMask : Mask
+{
+    private ParticleSystem aEffect;
+    private void Start()
+    {
+        // The persistent action effect is created once and kept stopped until collection, then
+        // played while held.
+        aEffect = Instantiate(action);
+        aEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
+        aEffect.transform.SetParent(transform, true);
+    }
+
+    private void Update()
+    {
+    }
+
+    public override void particleEffect()
+    {
+    }
+
+    public override void collectionEffect()
+    {
+        ParticleSystem particle = Instantiate(collect, transform.position, Quaternion.identity);
+        particle.Play();
+
+        Destroy(particle.gameObject, collectTimer);
+
+        aEffect.Play();
+        // FindObjectsByType returns only active objects, so inactive masks are not flipped. Drop
+        // flips whatever is active then, so masks that became active in between get out of step.
+        Mask[] otherMasks = FindObjectsByType<Mask>(FindObjectsSortMode.None);
+        AudioController.Instance.PlaySoundEffect("gravity", 0.2f);
+        foreach (Mask m in otherMasks)
+        {
+            if (m == this)
+            {
+                continue;
+            }
+
+            Rigidbody2D otherRigidbody = m.GetComponent<Rigidbody2D>();
+            if (otherRigidbody != null)
+            {
+                // Negating instead of setting a value keeps collect and drop symmetric: two flips
+                // restore the original sign.
+                otherRigidbody.gravityScale *= -1;
+            }
+        }
+    }
+
+    public override void dropEffect()
+    {
+        Mask[] otherMasks = FindObjectsByType<Mask>(FindObjectsSortMode.None);
+        foreach (Mask m in otherMasks)
+        {
+            if (m == this)
+            {
+                continue;
+            }
+
+            Rigidbody2D otherRigidbody = m.GetComponent<Rigidbody2D>();
+            if (otherRigidbody != null)
+            {
+                otherRigidbody.gravityScale *= -1;
+            }
+        }
+
+        if (aEffect != null)
+        {
+            aEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
+        }
+    }
+}
