@@ -9,10 +9,6 @@ public class DashMask : Mask
     {
     }
 
-    private void Update()
-    {
-    }
-
     public override void particleEffect()
     {
         // Dust appears at the wall check behind the player, the side opposite the movement

@@ -10,10 +10,6 @@ public class GoldenMask : Mask
     {
     }
 
-    private void Update()
-    {
-    }
-
     public override void particleEffect()
     {
         ParticleSystem particle = Instantiate(action, transform.position, Quaternion.identity);

@@ -16,10 +16,6 @@ public class GravityMask : Mask
         aEffect.transform.SetParent(transform, true);
     }
 
-    private void Update()
-    {
-    }
-
     public override void particleEffect()
     {
     }

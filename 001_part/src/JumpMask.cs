@@ -10,10 +10,6 @@ public class JumpMask : Mask
     {
     }
 
-    private void Update()
-    {
-    }
-
     public override void particleEffect()
     {
         // The jump burst stays attached under the player's feet.

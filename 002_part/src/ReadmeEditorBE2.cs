@@ -24,4 +24,9 @@ public partial class ReadmeEditorBE2 : Editor {
 
     }
 
+    private void ShowDescription(ReadmeBE2 readme)
+    {
+        EditorGUILayout.LabelField(readme.description);
+    }
+
 }
