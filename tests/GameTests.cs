@@ -76,7 +76,11 @@ public class GameTests
     [Fact]
     public void GravityMaskFlipsTheOtherMasksGravity()
     {
-        Run("click PlayGame", "wait 1", "touch Player GravityMask");
+        Run("click PlayGame");
+        Find("GravityMask").GetComponent<GravityMask>().action.transform.position = new Vector3(0, 0, 0);
+        Run("wait 1", "touch Player GravityMask");
+        Transform mask = Find("GravityMask").transform;
+        Assert.Equal(mask.position, mask.Find("action(Clone)").position);
         Assert.Equal(-1f, Find("JumpMask").GetComponent<Rigidbody2D>().gravityScale);
         Assert.Equal(1f, Find("GravityMask").GetComponent<Rigidbody2D>().gravityScale);
         Assert.Contains("plays gravity", console.ToString());
@@ -100,6 +104,10 @@ public class GameTests
         Assert.Contains("velocity=(0.00,0.00)", Run("move 1"));
         Assert.Contains("scene=Level1 time=00:00 deaths=1", Run("wait 30"));
         Assert.Contains("scene=Level2 time=00:00 deaths=2", Run("touch Player Finish", "wait 1", "touch Player Bat", "wait 30"));
+        Object.Destroy(AudioController.Instance.gameObject);
+        AudioController.Instance = null;
+        Assert.Contains("deaths=3", Run("wait 1", "touch Player GravityMask", "touch Player Bat", "wait 30"));
+        Assert.DoesNotContain("error:", console.ToString());
     }
 
     [Fact]

@@ -93,8 +93,8 @@ public class GameController : MonoBehaviour
             if (AudioController.Instance != null)
             {
                 AudioController.Instance.FadeOut(1f);
+                AudioController.Instance.PlaySoundEffect("death", 0.2f);
             }
-            AudioController.Instance.PlaySoundEffect("death", 0.2f);
             StartCoroutine(HandleDeath());
         }
 

@@ -11,7 +11,7 @@ public class GravityMask : Mask
     {
         // The persistent action effect is created once and kept stopped until collection, then
         // played while held.
-        aEffect = Instantiate(action);
+        aEffect = Instantiate(action, transform.position, Quaternion.identity);
         aEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         aEffect.transform.SetParent(transform, true);
     }
@@ -31,7 +31,8 @@ public class GravityMask : Mask
         // FindObjectsByType returns only active objects, so inactive masks are not flipped. Drop
         // flips whatever is active then, so masks that became active in between get out of step.
         Mask[] otherMasks = FindObjectsByType<Mask>(FindObjectsSortMode.None);
-        AudioController.Instance.PlaySoundEffect("gravity", 0.2f);
+        if (AudioController.Instance != null)
+            AudioController.Instance.PlaySoundEffect("gravity", 0.2f);
         foreach (Mask m in otherMasks)
         {
             if (m == this)

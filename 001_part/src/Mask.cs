@@ -101,7 +101,8 @@ public abstract class Mask : MonoBehaviour
     // Called when this Mask is collected by the player
     public void EquipTo(Transform player)
     {
-        AudioController.Instance.PlaySoundEffect("pickup", 0.2f);
+        if (AudioController.Instance != null)
+            AudioController.Instance.PlaySoundEffect("pickup", 0.2f);
         if (rb2d != null)
         {
             rb2d.linearVelocity = Vector2.zero;
