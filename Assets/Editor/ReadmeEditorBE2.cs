@@ -10,8 +10,6 @@ public partial class ReadmeEditorBE2 : Editor {
     /// </summary>
     protected override void OnHeaderGUI()
     {
-        ReadmeBE2 readme = (ReadmeBE2)target;
-
     }
 
     public override void OnInspectorGUI()
