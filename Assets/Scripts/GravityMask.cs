@@ -6,14 +6,14 @@ using UnityEngine;
 /// </summary>
 public class GravityMask : Mask
 {
-    private ParticleSystem aEffect;
+    private ParticleSystem actionEffect;
     private void Start()
     {
         // The persistent action effect is created once and kept stopped until collection, then
         // played while held.
-        aEffect = Instantiate(action, transform.position, Quaternion.identity);
-        aEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
-        aEffect.transform.SetParent(transform, true);
+        actionEffect = Instantiate(action, transform.position, Quaternion.identity);
+        actionEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
+        actionEffect.transform.SetParent(transform, true);
     }
 
     public override void particleEffect()
@@ -27,7 +27,7 @@ public class GravityMask : Mask
 
         Destroy(particle.gameObject, collectTimer);
 
-        aEffect.Play();
+        actionEffect.Play();
         // FindObjectsByType returns only active objects, so inactive masks are not flipped. Drop
         // flips whatever is active then, so masks that became active in between get out of step.
         Mask[] otherMasks = FindObjectsByType<Mask>(FindObjectsSortMode.None);
@@ -67,9 +67,9 @@ public class GravityMask : Mask
             }
         }
 
-        if (aEffect != null)
+        if (actionEffect != null)
         {
-            aEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
+            actionEffect.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         }
     }
 }
